@@ -131,11 +131,13 @@ namespace Solredex.CC.ChatHelper
                             {
                                 ImageExpender image = iUIContainer.Child as ImageExpender;
                                 str += string.Format("<pic|{0}/>", image.Tag.ToString());
+                                ImageTransferManager.ConveyImage(image.Tag.ToString(), ipEndPoint);
                             }
                             else if (iUIContainer.Child is System.Windows.Controls.Image)
                             {
                                 System.Windows.Controls.Image image = iUIContainer.Child as System.Windows.Controls.Image;
                                 str += string.Format("<pic|{0}/>", image.Tag.ToString());
+                                ImageTransferManager.ConveyImage(image.Tag.ToString(), ipEndPoint);
                             }
                         }
                     }

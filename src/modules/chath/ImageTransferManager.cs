@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 
 namespace Solredex.CC.ChatHelper
@@ -51,6 +52,7 @@ namespace Solredex.CC.ChatHelper
         public static Thread m_SendThread = null;//发送文件缓冲池线程
         public static Thread m_AgainThread = null;//重新发送文件缓冲池线程
         private static List<TransferInfo> m_transferInfoList = new List<TransferInfo>();
+        private static UdpClient m_UdpClient = new UdpClient();
 
 
         public static void ConveyImage(String tag, IPEndPoint ipEndPoint)
@@ -98,8 +100,42 @@ namespace Solredex.CC.ChatHelper
             }
         }
 
+        /// <summary>
+        /// 发送函数：把待发送图片分包，逐包以 UDP 发给接收方
+        /// </summary>
         private static void StartSendThread()
         {
+            while (true)
+            {
+                try
+                {
+                    foreach (var item in ImageCache.Where(m => m.RemotePoint != null).ToList())
+                    {
+                        byte[] b = P2PHelper.GetBinaryFormatDataCompress(item);
+                        for (int i = 0; i < item.FileSumLengh; i++)
+                        {
+                            TransferInfo info = new TransferInfo()
+                            {
+                                ID = item.ID,
+                                Index = i,
+                                FileSumLengh = item.FileSumLengh,
+                                Source = b.Skip(i * file_SubcontractSize).Take(file_SubcontractSize).ToArray(),
+                                SendDateTime = DateTime.Now,
+                                SendCount = 1
+                            };
+                            byte[] packet = P2PHelper.GetBinaryFormatDataCompress(info);
+                            m_UdpClient.Send(packet, packet.Length, item.RemotePoint);
+                            m_TransferInfoList.Add(info);
+                        }
+                        item.RemotePoint = null;
+                    }
+                }
+                catch (Exception)
+                {
+
+                }
+                Thread.Sleep(100);
+            }
         }
 
         /// <summary>

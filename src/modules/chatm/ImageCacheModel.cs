@@ -18,11 +18,13 @@ namespace Solredex.CC.ChatModel
         /// <summary>
         /// 分包数
         /// </summary>
+        [field: NonSerialized]
         public long FileSumLengh { get; set; }
 
         /// <summary>
         /// 接收方地址
         /// </summary>
+        [field: NonSerialized]
         public IPEndPoint RemotePoint { get; set; }
     }
 }
