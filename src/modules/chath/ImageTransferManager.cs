@@ -32,7 +32,7 @@ namespace Solredex.CC.ChatHelper
         /// <summary>
         /// 传送文件状态分包model队列
         /// </summary>
-        private static List<TransferInfo> m_TransferInfoList
+        private static List<TransferInfo> TransferInfoList
         {
             get
             {
@@ -48,7 +48,7 @@ namespace Solredex.CC.ChatHelper
 
 
         private static List<ImageCacheModel> m_ImageCache = new List<ImageCacheModel>();
-        private static int file_SubcontractSize = 760;
+        private static int m_PacketSize = 760;
         public static Thread m_SendThread = null;//发送文件缓冲池线程
         public static Thread m_AgainThread = null;//重新发送文件缓冲池线程
         private static List<TransferInfo> m_transferInfoList = new List<TransferInfo>();
@@ -61,8 +61,8 @@ namespace Solredex.CC.ChatHelper
             if (curImage != null)
             {
                 byte[] b = P2PHelper.GetBinaryFormatDataCompress(curImage);
-                long length = b.Length / file_SubcontractSize;
-                if (((b.Length % file_SubcontractSize) != 0) && ((b.Length % file_SubcontractSize) < file_SubcontractSize))
+                long length = b.Length / m_PacketSize;
+                if (b.Length % m_PacketSize != 0)
                 {
                     length++;
                 }
@@ -119,13 +119,13 @@ namespace Solredex.CC.ChatHelper
                                 ID = item.ID,
                                 Index = i,
                                 FileSumLengh = item.FileSumLengh,
-                                Source = b.Skip(i * file_SubcontractSize).Take(file_SubcontractSize).ToArray(),
+                                Source = b.Skip(i * m_PacketSize).Take(m_PacketSize).ToArray(),
                                 SendDateTime = DateTime.Now,
                                 SendCount = 1
                             };
                             byte[] packet = P2PHelper.GetBinaryFormatDataCompress(info);
                             m_UdpClient.Send(packet, packet.Length, item.RemotePoint);
-                            m_TransferInfoList.Add(info);
+                            TransferInfoList.Add(info);
                         }
                         item.RemotePoint = null;
                     }
@@ -147,7 +147,7 @@ namespace Solredex.CC.ChatHelper
             {
                 try
                 {
-                    foreach (var item in m_TransferInfoList)
+                    foreach (var item in TransferInfoList)
                     {
                         var diff = DateTime.Now - item.SendDateTime;
                         if (diff.Seconds > 5)
