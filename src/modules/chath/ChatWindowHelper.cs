@@ -2,7 +2,6 @@ using CSharpWin;
 using Solredex.CC.AppStaticHelper;
 using Solredex.CC.ChatModel;
 using Solredex.CC.DigitalHelper;
-using Solredex.CC.MainModel;
 using System;
 using System.Drawing.Imaging;
 using System.IO;
@@ -80,8 +79,8 @@ namespace Solredex.CC.ChatHelper
 
         public static void ScreenshotInRichTextBox(System.Windows.Controls.RichTextBox richTextBox)
         {
-            CaptureImageTool captureImageFrom = new CaptureImageTool();
-            if (captureImageFrom.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            CaptureImageTool captureImageForm = new CaptureImageTool();
+            if (captureImageForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 ImageCacheModel imageCache = new ImageCacheModel();
                 imageCache.ID = Encryption.HashString("POP-PIC:" + DateTime.Now.ToString());
@@ -90,14 +89,14 @@ namespace Solredex.CC.ChatHelper
                 new System.Windows.Documents.InlineUIContainer(new System.Windows.Controls.Image()
                 {
                     Tag = imageCache.ID,
-                    Source = captureImageFrom.Image.BitmapToImageSource(),
+                    Source = captureImageForm.Image.BitmapToImageSource(),
                     Stretch = System.Windows.Media.Stretch.Uniform,
                     StretchDirection = System.Windows.Controls.StretchDirection.DownOnly,
                 }, richTextBox.Selection.Start);
 
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    using (System.Drawing.Bitmap btm = new System.Drawing.Bitmap(captureImageFrom.Image))
+                    using (System.Drawing.Bitmap btm = new System.Drawing.Bitmap(captureImageForm.Image))
                     {
                         btm.Save(stream, ImageFormat.Jpeg);
                         imageCache.Source = DigitalConvert.StreamToBytes(stream);
@@ -155,7 +154,7 @@ namespace Solredex.CC.ChatHelper
                 total_Grid.RowDefinitions.Add(new RowDefinition());
                 total_Grid.RowDefinitions.Add(new RowDefinition());
 
-                lock ((AccountInfoModel)AppStaticData.CurrentUserInfo)
+                lock (AppStaticData.CurrentUserInfo)
                 {
                     total_Grid = AppendMySelfHead(total_Grid, AppStaticData.CurrentUserInfo.RealName);
 
@@ -163,8 +162,6 @@ namespace Solredex.CC.ChatHelper
                 System.Windows.Controls.WrapPanel content = new System.Windows.Controls.WrapPanel();
                 content.Margin = new System.Windows.Thickness(3, 3, 3, 3);
                 content.Orientation = System.Windows.Controls.Orientation.Horizontal;
-                System.Windows.Documents.TextRange txRg = new System.Windows.Documents.TextRange(rtb_TalkMessage.Document.ContentStart, rtb_TalkMessage.Document.ContentEnd);
-                string txt = txRg.Text;
 
                 FlowDocument doc = rtb_TalkMessage.Document;
 
